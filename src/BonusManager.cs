@@ -44,6 +44,11 @@ public class BonusManager : MonoBehaviour {
     #endregion
 
     #region "Monobehaviors"
+    void Start()
+    {
+        InitHUDBonus();
+    }
+
     void FixedUpdate()
     {
         // Eases the bar toward the real progress by progressBarSpeedDelta per fixed step, so an

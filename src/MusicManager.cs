@@ -30,8 +30,11 @@ public class MusicManager : MonoBehaviour {
 
     void OnDestroy()
     {
-        // Clears the static reference so Instance reads null once this object is gone.
-        instance = null;
+        // Clears the static reference once the kept player is gone; a duplicate leaves it alone.
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
     /// <summary>

@@ -79,7 +79,7 @@ public class ResultController : MonoBehaviour
             var temp = string.Empty + ticketWon;
             // Pads the ticket count with spaces up to 4 characters so the following "and" lines up
             // for counts of up to four digits; "25" becomes "25  and".
-            for (int i = 0; i <  (4 - temp.Length); i ++, temp+=" ");
+            for (int i = temp.Length; i < 4; i ++, temp+=" ");
             temp += "<color=#1>and</color>";
             wonTicketsText.text = temp;
             wonPointsText.text = string.Empty + pointsWon;
