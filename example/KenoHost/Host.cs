@@ -39,10 +39,10 @@ namespace KenoHost
         }
 
         /// <summary>The active object of that name or path end ("Levels/7").</summary>
-        public static GameObject Find(string path)
+        public static GameObject Find(string path, bool includeInactive = false)
         {
             var parts = path.Split('/');
-            return Engine.AllObjects().Reverse().FirstOrDefault(g => g.activeInHierarchy && PathEndsWith(g.transform, parts));
+            return Engine.AllObjects().Reverse().FirstOrDefault(g => (includeInactive || g.activeInHierarchy) && PathEndsWith(g.transform, parts));
         }
 
         static bool PathEndsWith(Transform t, string[] parts)
@@ -109,10 +109,11 @@ namespace KenoHost
         {
             for (int n = words.Length - 1; n >= 1; n--)
             {
-                var target = Find(string.Join(" ", words.Take(n)));
-                if (target == null) continue;
                 string method = words[n], argument = string.Join(" ", words.Skip(n + 1));
-                foreach (var script in target.GetComponents<MonoBehaviour>())
+                // A button that opens a panel is bound to the panel's SetActive.
+                var target = Find(string.Join(" ", words.Take(n)), method == "SetActive");
+                if (target == null) continue;
+                foreach (var script in target.GetComponents<MonoBehaviour>().Cast<object>().Append(target))
                 {
                     var info = Engine.FindMethod(script.GetType(), method);
                     if (info == null || !info.IsPublic) continue;
