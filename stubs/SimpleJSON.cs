@@ -13,7 +13,7 @@ namespace SimpleJSON
     public class JSONNode : IEnumerable
     {
         public virtual JSONNode this[string key] { get => new JSONMissing(); set { } }
-        public virtual JSONNode this[int index] { get => new JSONMissing(); set { } }
+        public virtual JSONNode this[int index] => new JSONMissing();
         public virtual int Count => 0;
         public virtual string Value => null;
 
@@ -81,11 +81,7 @@ namespace SimpleJSON
     {
         readonly List<JSONNode> items = new List<JSONNode>();
 
-        public override JSONNode this[int index]
-        {
-            get => index >= 0 && index < items.Count ? items[index] : new JSONMissing();
-            set => items.Add(value);
-        }
+        public override JSONNode this[int index] => index >= 0 && index < items.Count ? items[index] : new JSONMissing();
 
         public void Add(JSONNode node) => items.Add(node);
         public override int Count => items.Count;

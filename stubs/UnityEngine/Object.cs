@@ -144,7 +144,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform FindChild(string n) => children.FirstOrDefault(c => c.name == n);
-        public Transform Find(string n) => FindChild(n);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 

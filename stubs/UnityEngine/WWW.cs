@@ -41,7 +41,6 @@ namespace UnityEngine
                 var response = await client.SendAsync(message);
                 body = await response.Content.ReadAsByteArrayAsync();
                 responseHeaders["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                foreach (var header in response.Headers) responseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
                 error = response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (Exception e)

@@ -28,15 +28,21 @@ namespace Keno.Tests
 
         static Game()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             Server = new KenoServer.Server(port, Key);
             Server.Start();
             Environment.SetEnvironmentVariable("KENO_BASE_API", "http://127.0.0.1:" + port);
             Environment.SetEnvironmentVariable("KENO_API_KEY", Key);
             Scenes.Register();
+        }
+
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         /// <summary>Everything back to a phone that has just been switched on, signed out.</summary>

@@ -76,6 +76,7 @@ namespace Keno.Tests
             Assert.Equal(new[] { "5", "17", "64" }, new[] { 1, 2, 3 }.Select(i => Text("UserNumbers/Pick" + i + "/Number")));
             Assert.Equal(hits.Count > 1 ? "CONGRATULATIONS!" : "TOUGH LUCK!", Text("ResultScreen/Headline"));
             Assert.Equal(ServerBalance().tickets, GlobalStatics.userTickets);
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Keno.Tests
         [Fact]
         public void OddsAndResourcesComeFromThePastDraws()
         {
-            var server = new KenoServer.Server(Server.Port + 1, Key);
+            var server = new KenoServer.Server(FreePort(), Key);
             server.Start();
             var original = Environment.GetEnvironmentVariable("KENO_BASE_API");
             Environment.SetEnvironmentVariable("KENO_BASE_API", "http://127.0.0.1:" + server.Port);
