@@ -46,8 +46,8 @@ namespace UnityEngine
         public static void Reset()
         {
             building = true;
-            foreach (var go in roots.ToList()) DestroyNow(go);
-            building = false;
+            try { foreach (var go in roots.ToList()) DestroyNow(go); }
+            finally { building = false; }
             roots.Clear(); keptOnLoad.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             messages.Clear(); keysDown.Clear(); Errors.Clear(); PlayerPrefs.DeleteAll();
             sceneToLoad = CurrentScene = null;

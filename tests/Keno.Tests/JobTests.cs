@@ -149,6 +149,19 @@ namespace Keno.Tests
             Do("Main Camera StartOverlayClick StartOverlay");
             Assert.False(Shown("StartOverlay"));
             Assert.Equal("1", Text("HUD/Bet"));
+
+            // Signed in again after a round: the overlay comes back and brings that round's picks.
+            foreach (var n in new[] { 5, 17, 64 }) Do("toggle NumberGrid/" + n);
+            Do("Main Camera Lock_In");
+            Do("AdPanel CloseAd");
+            Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
+            Engine.UnitySendMessage("Main Camera", "NeedLoginWindowUnity", "expired");
+            Engine.Run(1f);
+            Engine.UnitySendMessage("Login(Clone)", "LoginSuccessful", "success");
+            Engine.Run(1f);
+            Assert.Empty(Picks());
+            Do("Main Camera StartOverlayClick StartOverlay");
+            Assert.Equal(new[] { 5, 17, 64 }, Picks());
         }
 
         [Fact]
