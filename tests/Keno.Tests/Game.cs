@@ -90,6 +90,23 @@ namespace Keno.Tests
             return Camera.main.GetComponent<GameController>();
         }
 
+        /// <summary>Runs the action with a setting changed, then puts the setting back.</summary>
+        public static void WithSetting(string name, string value, Action action)
+        {
+            var original = Environment.GetEnvironmentVariable(name);
+            Environment.SetEnvironmentVariable(name, value);
+            try { action(); }
+            finally { Environment.SetEnvironmentVariable(name, original); }
+        }
+
+        /// <summary>Locks in the picks on the board, closes the ad and waits for the result screen.</summary>
+        public static void PlayRound()
+        {
+            Do("Main Camera Lock_In");
+            Do("AdPanel CloseAd");
+            Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
+        }
+
         /// <summary>Runs one of APIHandler's requests to its end, outside the player loop.</summary>
         public static void Run(IEnumerator request)
         {

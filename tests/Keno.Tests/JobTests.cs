@@ -13,12 +13,7 @@ namespace Keno.Tests
     /// <summary>Every other job, played from the host's scenes as a player would.</summary>
     public class JobTests
     {
-        static void WithKey(string key, Action action)
-        {
-            Environment.SetEnvironmentVariable("KENO_API_KEY", key);
-            try { action(); }
-            finally { Environment.SetEnvironmentVariable("KENO_API_KEY", Key); }
-        }
+        static void WithKey(string key, Action action) => WithSetting("KENO_API_KEY", key, action);
 
         const string BadKey = "not-the-servers-key-0123456789abcdef";
 
@@ -152,9 +147,7 @@ namespace Keno.Tests
 
             // Signed in again after a round: the overlay comes back and brings that round's picks.
             foreach (var n in new[] { 5, 17, 64 }) Do("toggle NumberGrid/" + n);
-            Do("Main Camera Lock_In");
-            Do("AdPanel CloseAd");
-            Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
+            PlayRound();
             Engine.UnitySendMessage("Main Camera", "NeedLoginWindowUnity", "expired");
             Engine.Run(1f);
             Engine.UnitySendMessage("Login(Clone)", "LoginSuccessful", "success");
@@ -202,9 +195,7 @@ namespace Keno.Tests
         public void ClaimPrizeSyncsAndRestartsOrAlertsOffline()
         {
             RoundTests.ReadyToLockIn();
-            Do("Main Camera Lock_In");
-            Do("AdPanel CloseAd");
-            Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
+            PlayRound();
             GlobalStatics.userTickets = 99;
             Do("Main Camera ClaimPrize");
             Assert.False(Shown("ResultScreen"));
@@ -212,9 +203,7 @@ namespace Keno.Tests
             Assert.Equal(new[] { 5, 17, 64 }, Picks());
             Assert.True(Find("HUD/LockIn").GetComponent<Button>().IsInteractable());
 
-            Do("Main Camera Lock_In");
-            Do("AdPanel CloseAd");
-            Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
+            PlayRound();
             UnityPlayerActivity.Online = false;
             Do("Main Camera ClaimPrize");
             Assert.Contains("Error while synching", Text("AlertDialog(Clone)/Message"));

@@ -34,10 +34,7 @@ namespace Keno.Tests
         [Fact]
         public void GameStartsWithoutTheServerAndShowsNoData()
         {
-            var original = Environment.GetEnvironmentVariable("KENO_BASE_API");
-            Environment.SetEnvironmentVariable("KENO_BASE_API", "http://127.0.0.1:1");
-            try { Launch(); }
-            finally { Environment.SetEnvironmentVariable("KENO_BASE_API", original); }
+            WithSetting("KENO_BASE_API", "http://127.0.0.1:1", () => Launch());
             Assert.False(Shown("HotCold/Hot"));
             Assert.False(Shown("WinnersMarquee"));
             Do("Login(Clone) skipLogin");

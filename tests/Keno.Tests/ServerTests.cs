@@ -41,9 +41,8 @@ namespace Keno.Tests
             SignUp();
             Refill();
             string drawId = null;
-            Environment.SetEnvironmentVariable("KENO_API_KEY", "another-key-of-more-than-32-characters");
-            try { Run(APIHandler.SendUserSelection((id, u, d, m, p, t) => drawId = id, 1, new List<int> { 5 })); }
-            finally { Environment.SetEnvironmentVariable("KENO_API_KEY", Key); }
+            WithSetting("KENO_API_KEY", "another-key-of-more-than-32-characters",
+                () => Run(APIHandler.SendUserSelection((id, u, d, m, p, t) => drawId = id, 1, new List<int> { 5 })));
             Assert.Equal("ERROR", drawId);
 
             // A token the server doesn't know: no answer, the game goes back to LoadingScene.
@@ -60,36 +59,36 @@ namespace Keno.Tests
         {
             var server = new KenoServer.Server(FreePort(), Key);
             server.Start();
-            var original = Environment.GetEnvironmentVariable("KENO_BASE_API");
-            Environment.SetEnvironmentVariable("KENO_BASE_API", "http://127.0.0.1:" + server.Port);
             try
             {
-                Fresh();
-                bool ok = false;
-                Run(APIHandler.GetKenoOddsData(done => ok = done));
-                Assert.True(ok);
-                Assert.Equal(11, JSON.Parse(GlobalStatics.gameOddsArrayString)["points"]["10"].Count);
+                WithSetting("KENO_BASE_API", "http://127.0.0.1:" + server.Port, () =>
+                {
+                    Fresh();
+                    bool ok = false;
+                    Run(APIHandler.GetKenoOddsData(done => ok = done));
+                    Assert.True(ok);
+                    Assert.Equal(11, JSON.Parse(GlobalStatics.gameOddsArrayString)["points"]["10"].Count);
 
-                SignUp();
-                Refill();
-                var counts = new int[81];
-                var winners = new List<string>();
-                for (int round = 0; round < 6; round++)
-                    Run(APIHandler.SendUserSelection((id, u, d, m, p, t) =>
-                    {
-                        d.ForEach(n => counts[n]++);
-                        if (p > 0 || t > 0) winners.Add(t.ToString());
-                    }, 1, new List<int> { 7, 8 }));
-                Run(APIHandler.GetGameResources(done => ok = done));
+                    SignUp();
+                    Refill();
+                    var counts = new int[81];
+                    var winners = new List<string>();
+                    for (int round = 0; round < 6; round++)
+                        Run(APIHandler.SendUserSelection((id, u, d, m, p, t) =>
+                        {
+                            d.ForEach(n => counts[n]++);
+                            if (p > 0 || t > 0) winners.Add(t.ToString());
+                        }, 1, new List<int> { 7, 8 }));
+                    Run(APIHandler.GetGameResources(done => ok = done));
 
-                var byCount = Enumerable.Range(1, 80).OrderByDescending(n => counts[n]).ThenBy(n => n).ToList();
-                Assert.Equal(byCount.Take(5), GlobalStatics.hotNumbers);
-                Assert.Equal(Enumerable.Reverse(byCount).Take(5), GlobalStatics.coldNumbers);
-                Assert.Equal(winners.AsEnumerable().Reverse(), GlobalStatics.recentWinnersArray.Cast<JSONNode>().Select(w => (string)w["tickets"]));
+                    var byCount = Enumerable.Range(1, 80).OrderByDescending(n => counts[n]).ThenBy(n => n).ToList();
+                    Assert.Equal(byCount.Take(5), GlobalStatics.hotNumbers);
+                    Assert.Equal(Enumerable.Reverse(byCount).Take(5), GlobalStatics.coldNumbers);
+                    Assert.Equal(winners.AsEnumerable().Reverse(), GlobalStatics.recentWinnersArray.Cast<JSONNode>().Select(w => (string)w["tickets"]));
+                });
             }
             finally
             {
-                Environment.SetEnvironmentVariable("KENO_BASE_API", original);
                 server.Stop();
             }
         }
