@@ -1,6 +1,8 @@
 // The host's loop and its typed commands, one a line:
 //   <object> <method> [argument]   tap a button bound to that method (an argument naming an
-//                                  active object is passed as that object)
+//                                  active object is passed as that object); refused when that
+//                                  button is disabled or not on screen, called as it is when no
+//                                  button is bound to the method
 //   toggle <object>                type <object> <text>      key escape
 //   wait <seconds>                 show                      quit
 // An object is named by its name, or by the end of its path ("Levels/7") where names repeat.
@@ -113,6 +115,16 @@ namespace KenoHost
                 // A button that opens a panel is bound to the panel's SetActive.
                 var target = Find(string.Join(" ", words.Take(n)), method == "SetActive");
                 if (target == null) continue;
+                // Where the scene binds buttons to the method, the tap goes through one, as on the phone.
+                var buttons = Engine.AllObjects().Select(g => g.GetComponent<Button>()).Where(b => b != null && b.onClick.Binds(target, method)).ToList();
+                if (buttons.Count > 0)
+                {
+                    var shown = buttons.Where(b => b.onClick.Binds(target, method, argument) && b.gameObject.activeInHierarchy).ToList();
+                    var button = shown.FirstOrDefault(b => b.IsInteractable());
+                    if (button == null) return shown.Count > 0 ? "button " + PathOf(shown[0].transform) + " is disabled" : "no button for " + string.Join(" ", words.Skip(n)) + " on screen";
+                    button.onClick.Invoke();
+                    return "ok";
+                }
                 foreach (var script in target.GetComponents<MonoBehaviour>().Cast<object>().Append(target))
                 {
                     var info = Engine.FindMethod(script.GetType(), method);

@@ -1,7 +1,7 @@
 // The host's part of the game (what Unity's scene files and prefabs hold on the phone): builders of
 // LoadingScene and GameScene and of the prefabs, with every object that the scripts' fields and
-// GetChild indices reach and the Toggle listeners that the scene binds. Art and sound are blank
-// placeholders.
+// GetChild indices reach and the Button and Toggle listeners that the scene binds. Art and sound
+// are blank placeholders.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,11 +38,21 @@ namespace KenoHost
             return button;
         }
 
+        /// <summary>Binds the button's click to the target's method, as the scene does.</summary>
+        static Button Calls(this Button button, Object target, string method, object argument = null)
+        {
+            button.onClick.Bind(target, method, argument);
+            return button;
+        }
+
+        static Button CallsWithItself(this Button button, Object target, string method) => button.Calls(target, method, button.gameObject);
+
         static Toggle Tgl(string name, Transform parent, Object target, string method, bool on = false)
         {
             var go = Obj(name, parent);
             var toggle = go.AddComponent<Toggle>();
             toggle.isOn = on;
+            toggle.group = parent.GetComponent<ToggleGroup>();
             toggle.onValueChanged.Bind(target, method, go);
             return toggle;
         }
@@ -122,8 +132,8 @@ namespace KenoHost
 
             // Result screen
             var result = Obj("ResultScreen", canvas, false).AddComponent<ResultController>();
-            result.ticketsClaimButton = Btn("ClaimPrize", result.transform, "Claim").gameObject;
-            result.ticketsTryAgainButton = Btn("TryAgain", result.transform, "Try again").gameObject;
+            result.ticketsClaimButton = Btn("ClaimPrize", result.transform, "Claim").Calls(game, "ClaimPrize").gameObject;
+            result.ticketsTryAgainButton = Btn("TryAgain", result.transform, "Try again").Calls(game, "ClaimPrize").gameObject;
             result.drawNumGrid = (RectTransform)Obj("DrawNumbers", result.transform).transform;
             for (int i = 1; i <= 20; i++) Label("Number", Obj("Ball" + i, result.drawNumGrid).transform);
             result.userNumGrid = (RectTransform)Obj("UserNumbers", result.transform).transform;
@@ -148,32 +158,33 @@ namespace KenoHost
 
             // Ad panel and refill screen
             var ad = Obj("AdPanel", canvas, false).AddComponent<AdHandler>();
-            ad.closeButton = Btn("Close", ad.transform, "X").gameObject;
+            ad.closeButton = Btn("Close", ad.transform, "X").Calls(ad, "CloseAd").gameObject;
             game.adHandler = ad;
 
             var refill = Obj("RefillMenu", canvas, false).AddComponent<RefillMenuHandler>();
             refill.adhandler = ad;
             refill.alertDialogPrefab = alertPrefab;
             refill.ticketValue = Label("TicketValue", refill.transform);
-            refill.closeButton = Btn("Close", refill.transform, "X", false).gameObject;
-            Btn("WatchAds", refill.transform, "Watch an ad for tickets");
+            refill.closeButton = Btn("Close", refill.transform, "X", false).Calls(refill.gameObject, "SetActive", false).gameObject;
+            Btn("WatchAds", refill.transform, "Watch an ad for tickets").Calls(refill, "WatchAds");
             game.refillMenuPanel = refill.gameObject;
 
             // Panels of the game canvas
             var currency = Obj("CurrencySelector", canvas, false);
             game.currencySelectorPanel = currency;
             game.pointsValueText = Label("PointsValue", currency.transform);
-            game.pointsLoginBtn = Btn("PointsLogin", currency.transform, "Log in").gameObject;
-            game.pointsPlayNowBtn = Btn("points", currency.transform, "Play points").gameObject;
+            game.pointsLoginBtn = Btn("PointsLogin", currency.transform, "Log in").Calls(game, "OpenLoginPage").gameObject;
+            game.pointsPlayNowBtn = Btn("points", currency.transform, "Play points").CallsWithItself(game, "PlayGameCurrencySelected").gameObject;
             game.pointsLoginToEarnText = Label("PointsLoginToEarn", currency.transform, "Log in to earn points").gameObject;
-            game.pointsRefillBtn = Btn("PointsRefill", currency.transform, "Refill").gameObject;
+            game.pointsRefillBtn = Btn("PointsRefill", currency.transform, "Refill").Calls(refill.gameObject, "SetActive", true).gameObject;
             game.ticketsValueText = Label("TicketsValue", currency.transform);
-            game.ticketsLoginBtn = Btn("TicketsLogin", currency.transform, "Log in").gameObject;
-            game.ticketsPlayNowBtn = Btn("tickets", currency.transform, "Play tickets").gameObject;
+            game.ticketsLoginBtn = Btn("TicketsLogin", currency.transform, "Log in").Calls(game, "OpenLoginPage").gameObject;
+            game.ticketsPlayNowBtn = Btn("tickets", currency.transform, "Play tickets").CallsWithItself(game, "PlayGameCurrencySelected").gameObject;
             game.ticketsLoginToEarnText = Label("TicketsLoginToEarn", currency.transform, "Log in to earn tickets").gameObject;
-            game.ticketsRefillBtn = Btn("TicketsRefill", currency.transform, "Refill").gameObject;
+            game.ticketsRefillBtn = Btn("TicketsRefill", currency.transform, "Refill").Calls(refill.gameObject, "SetActive", true).gameObject;
 
             game.startOverlayPanel = Obj("StartOverlay", canvas, false);
+            game.startOverlayPanel.AddComponent<Button>().Calls(game, "StartOverlayClick", game.startOverlayPanel);
             Label("Hint", game.startOverlayPanel.transform, "Tap to start");
 
             game.gameOddsWithData = Obj("GameOdds", canvas, false);
@@ -205,17 +216,17 @@ namespace KenoHost
             // HUD
             var hud = Obj("HUD", canvas).transform;
             game.currencyToggle = Tgl("CurrencyToggle", hud, game, "CurrencyToggle", true).gameObject;
-            game.quickPLayBTN = Btn("QuickPlay", hud, "Quick play");
-            game.resetBTN = Btn("Reset", hud, "Reset");
-            game.lockInBTN = Btn("LockIn", hud, "Lock in");
-            game.leftBetButton = Btn("BetLeft", hud, "<");
-            game.rightBetButton = Btn("BetRight", hud, ">");
+            game.quickPLayBTN = Btn("QuickPlay", hud, "Quick play").Calls(game, "Quick_Play");
+            game.resetBTN = Btn("Reset", hud, "Reset").Calls(game, "Reset_Game");
+            game.lockInBTN = Btn("LockIn", hud, "Lock in").Calls(game, "Lock_In");
+            game.leftBetButton = Btn("BetLeft", hud, "<").Calls(game, "UpdateBet", "left");
+            game.rightBetButton = Btn("BetRight", hud, ">").Calls(game, "UpdateBet", "right");
             game.betBtnBG = Obj("BetBG", hud).AddComponent<Image>();
             game.betBtnText = Label("Bet", hud, "1");
             game.currencyIcon = Obj("CurrencyIcon", hud).AddComponent<Image>();
             game.currencyValueText = Label("Balance", hud);
-            game.helpBtn = Btn("Help", hud, "?");
-            game.menuBTN = Btn("Menu", hud, "Menu");
+            game.helpBtn = Btn("Help", hud, "?").Calls(game, "OpenIngamHelpMenu");
+            game.menuBTN = Btn("Menu", hud, "Menu").Calls(game, "OpenMenu");
             game.bonusBTN = Btn("Bonus", hud, "Bonus");
             game.betBtnBgEnabled = Art("betEnabled");
             game.betBtnBgDisabled = Art("betDisabled");
@@ -226,7 +237,7 @@ namespace KenoHost
             marquee.textForMarquee = Label("Text", marquee.transform);
             game.recentWinnersMarqueeHUD = marquee;
 
-            BuildBonus(canvas);
+            BuildBonus(canvas, game.bonusBTN);
             var winners = Obj("RecentWinners", canvas, false).AddComponent<RecentWinnersScreen>();
             winners.recentWinnersViewContent = Obj("Content", winners.transform);
             for (int i = 1; i <= 10; i++)
@@ -250,7 +261,7 @@ namespace KenoHost
             game.loginPrefab = LoginPrefab();
         }
 
-        static void BuildBonus(Transform canvas)
+        static void BuildBonus(Transform canvas, Button bonusButton)
         {
             var overlay = Obj("RankUpgradeOverlay", canvas, false);
             overlay.AddComponent<Animator>();
@@ -269,14 +280,15 @@ namespace KenoHost
             bonus.rankNumImages = RankArt();
 
             var screen = Obj("BonusScreen", canvas, false);
+            bonusButton.Calls(screen, "SetActive", true);
             var handler = screen.AddComponent<BonusScreenHandler>();
             handler.countdownTimer = Label("Countdown", screen.transform);
             handler.rankImageCurrent = Obj("RankNow", screen.transform).AddComponent<Image>();
             handler.rankImageNext = Obj("RankNext", screen.transform).AddComponent<Image>();
             handler.rankProgress = Obj("Progress", screen.transform).AddComponent<Slider>();
             handler.rankNumImages = RankArt();
-            var levels = Obj("Levels", screen.transform).transform;
-            for (int i = 1; i <= 10; i++) Tgl("" + i, levels, handler, "OnOddsTabToggle");
+            var levels = Obj("Levels", screen.transform).AddComponent<ToggleGroup>().transform;
+            for (int i = 1; i <= 10; i++) Tgl("" + i, levels, handler, "OnOddsTabToggle", i == 10);
             handler.oddsViewContent = OddsRows(screen.transform, true).gameObject;
         }
         #endregion
@@ -305,10 +317,10 @@ namespace KenoHost
             var dialog = root.AddComponent<AlertDialog>();
             dialog.titleText = Label("Title", root.transform);
             dialog.descriptionText = Label("Message", root.transform);
-            dialog.buttonLeftGO = Btn("Left", root.transform, "", false).gameObject;
+            dialog.buttonLeftGO = Btn("Left", root.transform, "", false).CallsWithItself(dialog, "ButtonClicked").gameObject;
             Obj("Spinner", dialog.buttonLeftGO.transform, false);
-            dialog.buttonRightGO = Btn("Right", root.transform, "", false).gameObject;
-            dialog.buttonCenterGO = Btn("Center", root.transform, "", false).gameObject;
+            dialog.buttonRightGO = Btn("Right", root.transform, "", false).CallsWithItself(dialog, "ButtonClicked").gameObject;
+            dialog.buttonCenterGO = Btn("Center", root.transform, "", false).CallsWithItself(dialog, "ButtonClicked").gameObject;
             return root;
         }
 
@@ -317,7 +329,7 @@ namespace KenoHost
             var canvas = Engine.NewPrefab("AnnouncementCanvas");
             var handler = Obj("Announcement", canvas.transform).AddComponent<AnnouncementHandler>();
             handler.coverImage = Obj("Cover", handler.transform).AddComponent<Image>();
-            handler.closeBtn = Btn("Close", handler.transform, "X", false).gameObject;
+            handler.closeBtn = Btn("Close", handler.transform, "X", false).Calls(handler, "CloseBtnEvent").gameObject;
             return canvas;
         }
 
@@ -326,19 +338,19 @@ namespace KenoHost
             var root = Engine.NewPrefab("HelpMenu");
             var menu = root.AddComponent<MenuController>();
             menu.page_title = Label("Title", root.transform).gameObject;
-            var tabs = Obj("Tabs", root.transform).transform;
+            var tabs = Obj("Tabs", root.transform).AddComponent<ToggleGroup>().transform;
             foreach (var tab in new[] { "overview", "odds", "rewards", "support" }) Tgl(tab, tabs, menu, "OnTabChange", tab == "overview");
             menu.page_overview = Obj("OverviewPage", root.transform);
             Label("Text", menu.page_overview.transform, "Pick up to 10 numbers, lock in, and watch 20 balls drawn.");
             menu.page_odds = Obj("OddsPage", root.transform);
-            var levels = Obj("Levels", menu.page_odds.transform).transform;
-            for (int i = 1; i <= 10; i++) Tgl("" + i, levels, menu, "OnOddsTabToggle");
+            var levels = Obj("Levels", menu.page_odds.transform).AddComponent<ToggleGroup>().transform;
+            for (int i = 1; i <= 10; i++) Tgl("" + i, levels, menu, "OnOddsTabToggle", i == 10);
             menu.oddsViewContent = OddsRows(menu.page_odds.transform, false).gameObject;
             menu.page_rewards = Obj("RewardsPage", root.transform);
-            Btn("Rewards", menu.page_rewards.transform, "Rewards");
+            Btn("Rewards", menu.page_rewards.transform, "Rewards").Calls(menu, "OpenRewardsPage");
             menu.page_support = Obj("SupportPage", root.transform);
-            Btn("Contact", menu.page_support.transform, "Contact us");
-            Btn("Resume", root.transform, "Resume");
+            Btn("Contact", menu.page_support.transform, "Contact us").Calls(menu, "OpenContactEmail");
+            Btn("Resume", root.transform, "Resume").Calls(menu, "resumeGame");
             return root;
         }
 
@@ -347,25 +359,25 @@ namespace KenoHost
             var root = Engine.NewPrefab("Login");
             var login = root.AddComponent<LoginHandler>();
             login.facebookLoginPage = Obj("FacebookPage", root.transform);
-            login.FBLoginButton = Btn("FBLogin", login.facebookLoginPage.transform, "Log in with Facebook");
-            Btn("changeloginwithemail", login.facebookLoginPage.transform, "Use e-mail");
+            login.FBLoginButton = Btn("FBLogin", login.facebookLoginPage.transform, "Log in with Facebook").Calls(login, "FBLogin");
+            Btn("changeloginwithemail", login.facebookLoginPage.transform, "Use e-mail").CallsWithItself(login, "changeLoginPage");
 
             login.emailLoginPage = Obj("EmailPage", root.transform);
             var page = login.emailLoginPage.transform;
-            Btn("changeloginwithFB", page, "Use Facebook");
-            login.loginTab = Btn("logintab", page, "Log in");
-            login.signupTab = Btn("signuptab", page, "Sign up");
+            Btn("changeloginwithFB", page, "Use Facebook").CallsWithItself(login, "changeLoginPage");
+            login.loginTab = Btn("logintab", page, "Log in").CallsWithItself(login, "ToggleLoginRegister");
+            login.signupTab = Btn("signuptab", page, "Sign up").CallsWithItself(login, "ToggleLoginRegister");
             login.loginSubTitle = Label("Subtitle", page);
             Obj("emailinput", page).AddComponent<InputField>();
             Obj("passinput", page).AddComponent<InputField>();
             login.loginPanel = Obj("LoginPanel", page);
-            Btn("EmailPassLogin", login.loginPanel.transform, "Log in");
-            Btn("forgotPassword", login.loginPanel.transform, "Forgot password?");
-            login.registerButton = Btn("EmailPassRegister", page, "Register", false).gameObject;
+            Btn("EmailPassLogin", login.loginPanel.transform, "Log in").Calls(login, "EmailPassLogin");
+            Btn("forgotPassword", login.loginPanel.transform, "Forgot password?").Calls(login, "forgotPassword");
+            login.registerButton = Btn("EmailPassRegister", page, "Register", false).Calls(login, "EmailPassRegister").gameObject;
 
-            Btn("tnc", root.transform, "Terms");
-            Btn("privacy", root.transform, "Privacy");
-            Btn("skip", root.transform, "Skip");
+            Btn("tnc", root.transform, "Terms").Calls(login, "tncButtonClick");
+            Btn("privacy", root.transform, "Privacy").Calls(login, "privacyButtonClick");
+            Btn("skip", root.transform, "Skip").Calls(login, "skipLogin");
             return root;
         }
         #endregion

@@ -254,12 +254,17 @@ namespace Keno.Tests
             Assert.Equal("    1:72.07", Text("OddsPage/Content/Row3/Odds"));
             Assert.False(Shown("OddsPage/Content/Row4"));
             Assert.Equal(59 * 3 + 4, ((RectTransform)Find("OddsPage/Content").transform).sizeDelta.y);
+            Do("toggle Tabs/overview");
+            Assert.Equal("Overview", Text("HelpMenu(Clone)/Title"));
+            Assert.False(Shown("OddsPage"));
 
             var printed = Printed(() =>
             {
+                Do("toggle Tabs/rewards");
                 Do("HelpMenu(Clone) OpenRewardsPage");
                 Do("HelpMenu(Clone) OpenFbPage");
                 Do("HelpMenu(Clone) OpenStoreRateUs");
+                Do("toggle Tabs/support");
                 Do("HelpMenu(Clone) OpenContactEmail");
             });
             Assert.Contains("reward page shown", printed);

@@ -52,7 +52,6 @@ namespace Keno.Tests
 
             foreach (var n in new[] { 5, 17, 64 }) Do("toggle NumberGrid/" + n);
             Assert.Contains("ad shown: admob Interstitial", Printed(() => Do("Main Camera Lock_In")));
-            Assert.False(Find("HUD/LockIn").GetComponent<Button>().IsInteractable());
             Assert.Equal("no toggle to click there", Do("toggle NumberGrid/6"));
             Assert.True(Shown("AdPanel/Close"));
             var server = ServerBalance();
@@ -62,6 +61,11 @@ namespace Keno.Tests
             Do("AdPanel CloseAd");
             Assert.True(Shown("DrawCountdown"));
             Assert.InRange(int.Parse(Text("DrawCountdown/Count")), 12, 14);
+            // While the draw is pending the phone ignores taps on the disabled buttons: one stake, the picks stay.
+            Assert.Equal("button Canvas/HUD/LockIn is disabled", Do("Main Camera Lock_In"));
+            Assert.Equal("button Canvas/HUD/QuickPlay is disabled", Do("Main Camera Quick_Play"));
+            Assert.Equal(new[] { "5", "17", "64" }, PickedNumbers().Select(g => g.name));
+            Assert.Equal(9, GlobalStatics.userTickets);
             Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
 
             var drawn = Enumerable.Range(1, 20).Select(i => int.Parse(Text("DrawNumbers/Ball" + i + "/Number"))).ToList();
