@@ -65,7 +65,7 @@ namespace Keno.Tests
             Assert.Equal("button Canvas/HUD/LockIn is disabled", Do("Main Camera Lock_In"));
             Assert.Equal("button Canvas/HUD/QuickPlay is disabled", Do("Main Camera Quick_Play"));
             Assert.Equal(new[] { "5", "17", "64" }, PickedNumbers().Select(g => g.name));
-            Assert.Equal(9, GlobalStatics.userTickets);
+            Assert.Equal(server.tickets, GlobalStatics.userTickets);
             Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
 
             var drawn = Enumerable.Range(1, 20).Select(i => int.Parse(Text("DrawNumbers/Ball" + i + "/Number"))).ToList();
