@@ -72,42 +72,53 @@ public static class APIHandler
             string apiStatus = jsonResponse["status"].ToString();
             if (apiStatus.Contains("success"))
             {
-                string encryptedData = jsonResponse["data"];
-                // The payload arrives encrypted and is decrypted before it is parsed.
-                encryptedData = Utils.DecryptResponse(encryptedData);
-                var jsonData = JSON.Parse(encryptedData);
-
-                string drawID = jsonData["draw_id"];
-                // A missing draw_id becomes an empty string, so only "ERROR" marks a failure.
-                if (drawID == null)
-                    drawID = string.Empty;
-
+                string drawID;
                 List<int> drawNumbers = new List<int>();
                 List<int> matchedNumbers = new List<int>();
                 List<int> userNumbers = new List<int>();
-
-                var arrayData = jsonData["winning_numbers"].AsArray;
-                for (var i = 0; i < arrayData.Count; i++)
+                int pointsWon, ticketswon;
+                try
                 {
-                    drawNumbers.Add(int.Parse(arrayData[i]));
-                }
+                    string encryptedData = jsonResponse["data"];
+                    // The payload arrives encrypted and is decrypted before it is parsed.
+                    encryptedData = Utils.DecryptResponse(encryptedData);
+                    var jsonData = JSON.Parse(encryptedData);
 
-                arrayData = null;
-                arrayData = jsonData["matched_numbers"].AsArray;
-                for (var i = 0; i < arrayData.Count; i++)
+                    drawID = jsonData["draw_id"];
+                    // A missing draw_id becomes an empty string, so only "ERROR" marks a failure.
+                    if (drawID == null)
+                        drawID = string.Empty;
+
+                    var arrayData = jsonData["winning_numbers"].AsArray;
+                    for (var i = 0; i < arrayData.Count; i++)
+                    {
+                        drawNumbers.Add(int.Parse(arrayData[i]));
+                    }
+
+                    arrayData = null;
+                    arrayData = jsonData["matched_numbers"].AsArray;
+                    for (var i = 0; i < arrayData.Count; i++)
+                    {
+                        matchedNumbers.Add(int.Parse(arrayData[i]));
+                    }
+
+                    arrayData = null;
+                    arrayData = jsonData["users_numbers"].AsArray;
+                    for (var i = 0; i < arrayData.Count; i++)
+                    {
+                        userNumbers.Add(int.Parse(arrayData[i]));
+                    }
+
+                    pointsWon = jsonData["awarded_points"].AsInt;
+                    ticketswon = jsonData["awarded_tickets"].AsInt;
+                }
+                catch (Exception)
                 {
-                    matchedNumbers.Add(int.Parse(arrayData[i]));
+                    // A payload that fails to decrypt or parse is reported as a failure, so the
+                    // caller is not left waiting.
+                    _onDrawResult.Invoke("ERROR", null, null, null, 0, 0);
+                    yield break;
                 }
-
-                arrayData = null;
-                arrayData = jsonData["users_numbers"].AsArray;
-                for (var i = 0; i < arrayData.Count; i++)
-                {
-                    userNumbers.Add(int.Parse(arrayData[i]));
-                }
-
-                var pointsWon = jsonData["awarded_points"].AsInt;
-                var ticketswon = jsonData["awarded_tickets"].AsInt;
 
                 _onDrawResult.Invoke(drawID, userNumbers, drawNumbers, matchedNumbers, pointsWon, ticketswon);
             }
@@ -417,6 +428,8 @@ public static class APIHandler
         }
         else
         {
+            // The unused texture is native memory, so it is freed here.
+            UnityEngine.Object.Destroy(texture);
             GlobalStatics.announcementImage = null;
             GlobalStatics.readyToShowAnnouncement = 2;
         }

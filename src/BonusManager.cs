@@ -129,6 +129,7 @@ public class BonusManager : MonoBehaviour {
             // At rank 0 the rank stays put; the timer stops only when no points are pending,
             // otherwise the player gets another full countdown.
             GlobalStatics.currentBonusRank--;
+            rankProgress.maxValue = (float)GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
 
             //Image change:
             rankImage.sprite = rankNumImages[GlobalStatics.currentBonusRank];

@@ -703,7 +703,9 @@ public class GameController : MonoBehaviour
 
     public void StartOverlayClick(GameObject go)
     {
-        if (GlobalStatics.userTickets <= 0)
+        // The balance of the chosen currency decides whether the player can play, and caps the bet.
+        int balance = currencySelected.Equals("points") ? GlobalStatics.userPoints : GlobalStatics.userTickets;
+        if (balance <= 0)
         {
             refillMenuPanel.SetActive(true);
         }
@@ -722,7 +724,7 @@ public class GameController : MonoBehaviour
             }
 
             //set default game params to next play
-            betMaxPossible = GlobalStatics.userTickets;     //user bet limit reset to max possible
+            betMaxPossible = balance;     //user bet limit reset to max possible
             if (betMaxPossible > 10)
             {
                 betMaxPossible = 10;
@@ -833,6 +835,7 @@ public class GameController : MonoBehaviour
 
         //atp ad not closed and sever is not responded
         gotboardAPIError = adClosed = false;
+        boardAPIResponseWith = 0;
 
         // Send user selection to the server and wait for response
         StartCoroutine(APIHandler.SendUserSelection(onDrawResultRespone, betCount, userSelectedNumbers));
@@ -1055,6 +1058,7 @@ public class GameController : MonoBehaviour
 
             if (adClosed)
             {
+                timeAtDrawResponseRecieved = Time.realtimeSinceStartup;
                 StartDrawWithCountdown();
 
                 if (alertDialogScript != null)
@@ -1178,6 +1182,8 @@ public class GameController : MonoBehaviour
         userSelectedNumbers.Clear();
         drawSelectedNumbers.Clear();
         hitNumbers.Clear();
+        // The draw list is empty now, so a ball animation in progress stops with it.
+        _showBallAnimToFillDraw = false;
 
         resetTheGame = true;
         numGridHandler.ResetNumberGrid();

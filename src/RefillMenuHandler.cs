@@ -17,6 +17,8 @@ public class RefillMenuHandler : MonoBehaviour {
 	private bool didAPIAlreadyFailed;
 
 	void OnEnable(){
+		// Hidden again on each visit; LateUpdate shows it once the player has a ticket.
+		closeButton.SetActive (false);
 		ticketValue.text = GlobalStatics.userTickets+" Keno Tickets";
 	}
 

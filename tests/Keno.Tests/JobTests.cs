@@ -127,6 +127,9 @@ namespace Keno.Tests
             Assert.Equal("points", Find("HUD/CurrencyIcon").GetComponent<Image>().sprite.name);
             Do("Main Camera UpdateBet left");
             Assert.Equal("10", Text("HUD/Bet"));
+            Do("Main Camera StartOverlayClick StartOverlay");
+            Assert.False(Shown("RefillMenu"));
+            Assert.False(Shown("StartOverlay"));
 
             Do("toggle CurrencyToggle");
             Assert.True(Shown("CurrencySelector"));
@@ -189,6 +192,16 @@ namespace Keno.Tests
             Assert.False(Shown("AlertDialog(Clone)"));
             Assert.True(Find("HUD/LockIn").GetComponent<Button>().IsInteractable());
             Assert.Equal(ServerBalance().tickets, GlobalStatics.userTickets);
+
+            // The ad closes by itself before the second failure, which raises the alert at once. After
+            // Cancel, an ad that closes before the server answers the next round raises none.
+            PlayerPrefs.SetString(GameConstants.kWaterfallInterPref, string.Empty);
+            WithKey(BadKey, () => Do("Main Camera Lock_In"));
+            Do("AlertDialog(Clone) ButtonClicked Right");
+            var game = Camera.main.GetComponent<GameController>();
+            Engine.Call(game, "Lock_In");
+            Engine.Call(game.adHandler, "CloseAd");
+            Assert.False(Shown("AlertDialog(Clone)"));
         }
 
         [Fact]
@@ -302,6 +315,9 @@ namespace Keno.Tests
         public void SessionExpiryShowsLoginAndA401ReloadsLoading()
         {
             RoundTests.ReadyToLockIn();
+            Do("Main Camera Lock_In");
+            Do("AdPanel CloseAd");
+            Assert.True(Engine.RunUntil(() => !Shown("DrawCountdown"), 20f));
             FB.Init(null, null);
             FB.LogInWithReadPermissions(null, null);
             Engine.UnitySendMessage("Main Camera", "NeedLoginWindowUnity", "expired");
@@ -311,6 +327,7 @@ namespace Keno.Tests
             Assert.Equal("0", Text("HUD/Balance"));
             Assert.Empty(Picks());
             Assert.False(FB.IsLoggedIn);
+            Assert.Empty(Engine.Errors);
 
             var game = RoundTests.ReadyToLockIn();
             typeof(UnityPlayerActivity).GetField("accessToken", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "unknown-token");

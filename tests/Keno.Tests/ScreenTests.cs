@@ -95,6 +95,7 @@ namespace Keno.Tests
             Engine.Run(1f);
             Assert.Equal(0, GlobalStatics.currentBonusRank);
             Assert.Equal("rank0", bonus.rankImage.sprite.name);
+            Assert.Equal(5f, bonus.rankProgress.maxValue);
             Assert.True(GlobalStatics.bonusCountdownTimer > 170);
             GlobalStatics.bonusCountdownTimer = 0.5f;
             Engine.Run(1f);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Facebook.Unity;
 using SimpleJSON;
 using UnityEngine;
@@ -43,6 +44,14 @@ namespace Keno.Tests
             string drawId = null;
             WithSetting("KENO_API_KEY", "another-key-of-more-than-32-characters",
                 () => Run(APIHandler.SendUserSelection((id, u, d, m, p, t) => drawId = id, 1, new List<int> { 5 })));
+            Assert.Equal("ERROR", drawId);
+
+            // A draw that doesn't decrypt with the game's key is reported as an error as well.
+            drawId = null;
+            var request = APIHandler.SendUserSelection((id, u, d, m, p, t) => drawId = id, 1, new List<int> { 5 });
+            request.MoveNext();
+            SpinWait.SpinUntil(() => ((WWW)request.Current).isDone, 20000);
+            WithSetting("KENO_API_KEY", "another-key-of-more-than-32-characters", () => request.MoveNext());
             Assert.Equal("ERROR", drawId);
 
             // A token the server doesn't know: no answer, the game goes back to LoadingScene.
