@@ -95,14 +95,12 @@ public static class APIHandler
                         drawNumbers.Add(int.Parse(arrayData[i]));
                     }
 
-                    arrayData = null;
                     arrayData = jsonData["matched_numbers"].AsArray;
                     for (var i = 0; i < arrayData.Count; i++)
                     {
                         matchedNumbers.Add(int.Parse(arrayData[i]));
                     }
 
-                    arrayData = null;
                     arrayData = jsonData["users_numbers"].AsArray;
                     for (var i = 0; i < arrayData.Count; i++)
                     {

@@ -36,7 +36,7 @@ public class BonusManager : MonoBehaviour {
         countdownTimer.text = "00:00";
         // pointsNeedForRank must have an entry for every rank index, including the one after the
         // highest reachable rank.
-        rankProgress.maxValue = (float) GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
+        rankProgress.maxValue = GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
         GlobalStatics.progressForCurrentRank = 0;
         rankProgress.value = GlobalStatics.progressForCurrentRank;
         rankImage.sprite = rankNumImages[GlobalStatics.currentBonusRank];
@@ -107,7 +107,7 @@ public class BonusManager : MonoBehaviour {
     {
         //Upgrade:
         GlobalStatics.currentBonusRank++;
-        rankProgress.maxValue = (float)GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
+        rankProgress.maxValue = GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
         GlobalStatics.progressForCurrentRank = 0;
         // A faster delta lets the bar drain quickly to zero after the upgrade, then drops back
         // after two seconds.
@@ -129,7 +129,7 @@ public class BonusManager : MonoBehaviour {
             // At rank 0 the rank stays put; the timer stops only when no points are pending,
             // otherwise the player gets another full countdown.
             GlobalStatics.currentBonusRank--;
-            rankProgress.maxValue = (float)GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
+            rankProgress.maxValue = GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
 
             //Image change:
             rankImage.sprite = rankNumImages[GlobalStatics.currentBonusRank];
@@ -166,7 +166,7 @@ public class BonusManager : MonoBehaviour {
         // The glow lasts longer for bigger gains: 2 points keep it on for 1.6 seconds.
         Invoke("HideHUDProgressBarGlow", 0.8f*valueToIncrease); //Value increased.
         // Every collected point refills the countdown to bonusRankResetTime.
-        ResetCountdownTimer(); //Giving extra time since they collected another glucose point.
+        ResetCountdownTimer(); //Giving extra time since they collected another point.
     }
 
     //Called by Invoke

@@ -138,8 +138,8 @@ public class GameController : MonoBehaviour
     private bool gotboardAPIError;
 
     //fonts color
-    private Color pointsTextColor = new Color(107f / 255, 207f / 255, 114f / 255);
-    private Color ticketsTextColor = new Color(100f / 255, 198f / 255, 238f / 255);
+    private Color pointsTextColor = GameConstants.pointsGreenColor;
+    private Color ticketsTextColor = GameConstants.ticketsBlueColor;
 
     #endregion
 
@@ -564,9 +564,7 @@ public class GameController : MonoBehaviour
 
                 hitsObject.transform.GetChild(j).gameObject.transform.GetChild(0).GetComponent<Text>().text = i + "  ";
 
-                int ticketsWinValue1 = ticketsHitOdds[i].AsInt;
-                ticketsWinValue1 = ticketsWinValue1 * betCount;
-                string ticketsTempString = "" + ticketsWinValue1;
+                string ticketsTempString = "" + ticketsHitValue * betCount;
                 // The last three digits are cut, not rounded: 12500 shows as "12k" and 1000 as
                 // "1k".
                 if (ticketsTempString.Length > 3)
@@ -883,7 +881,6 @@ public class GameController : MonoBehaviour
         {
             GameObject alertDialog = Instantiate(alertDialogPrefab);
 
-            alertDialogScript = null;
             alertDialogScript = alertDialog.GetComponent<AlertDialog>();
             alertDialogScript.AlertTAG = 222;
             alertDialogScript.buttonClickedEvent = AlertViewClickEvent;
@@ -952,7 +949,6 @@ public class GameController : MonoBehaviour
         {
             //something went wrong while drawing
             GameObject alertDialog = Instantiate(alertDialogPrefab);
-            alertDialogScript = null;
             alertDialogScript = alertDialog.GetComponent<AlertDialog>();
             alertDialogScript.AlertTAG = 111;
             alertDialogScript.buttonClickedEvent = AlertViewClickEvent;
@@ -1002,7 +998,6 @@ public class GameController : MonoBehaviour
                 else if (adClosed)
                 {
                     GameObject alertDialog = Instantiate(alertDialogPrefab);
-                    alertDialogScript = null;
                     alertDialogScript = alertDialog.GetComponent<AlertDialog>();
                     alertDialogScript.AlertTAG = 111;
                     alertDialogScript.buttonClickedEvent = AlertViewClickEvent;

@@ -100,8 +100,7 @@ public class LoginHandler : MonoBehaviour {
 
 	void AuthCallback(ILoginResult result){
 		if (FB.IsLoggedIn) {
-			AccessToken aToken = AccessToken.CurrentAccessToken;
-			fbUserAccessToken = aToken.TokenString;
+			fbUserAccessToken = AccessToken.CurrentAccessToken.TokenString;
 			FB.API ("/me?fields=email",HttpMethod.GET,graphCallback);
 		} else {
 			FBLoginButton.interactable = true;
@@ -110,8 +109,8 @@ public class LoginHandler : MonoBehaviour {
 
 	void graphCallback(IGraphResult result){
 		var emailJson = JSON.Parse (result.RawResult);
-		string userEmail = (string)emailJson ["email"];
-		string userFBid = (string)emailJson ["id"];
+		string userEmail = emailJson ["email"];
+		string userFBid = emailJson ["id"];
 
 		NativePlugin.SigninWithFBAccessToken (this.gameObject.name, fbUserAccessToken, userFBid, userEmail);
 	}

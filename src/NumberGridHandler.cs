@@ -27,14 +27,14 @@ public class NumberGridHandler : MonoBehaviour {
     {
         for (var i = 1; i <= 80; i++)
         {
-            var number = Instantiate(numberPrefab) as GameObject;
+            var number = Instantiate(numberPrefab);
             number.transform.SetParent(numberSelect.transform, false);
             number.transform.localScale = Vector3.one;
             number.name = string.Empty + i;
 
             number.transform.GetChild(1).transform.GetComponent<Text>().text = string.Empty + i;
             // The listener passes the toggle's own object, so one delegate can serve every number.
-            number.GetComponent<Toggle>().onValueChanged.AddListener(delegate (bool c){numToggleDelegate(number.gameObject);});
+            number.GetComponent<Toggle>().onValueChanged.AddListener(delegate (bool c){numToggleDelegate(number);});
             RandomNumberSet[(i - 1)] = i;
         }
     }

@@ -73,12 +73,11 @@ public class RefillMenuHandler : MonoBehaviour {
 			} else if (alertDialogScript != null) {
 				alertDialogScript.StopSpinnerEnableButton ();
 			} else {
-				GameObject alertdg = Instantiate (alertDialogPrefab) as GameObject;
-				alertDialogScript = null;
+				GameObject alertdg = Instantiate (alertDialogPrefab);
 				alertDialogScript = alertdg.GetComponent<AlertDialog> ();
 
 				alertDialogScript.AlertTAG = 111;
-				alertDialogScript.buttonClickedEvent = new AlertDialog.ButtonClickEvent (AlertViewClickEvent);
+				alertDialogScript.buttonClickedEvent = AlertViewClickEvent;
 				alertDialogScript.ShowAlert("Keno", "Oops! Error while getting you more Tickets. Please check your internet connection or Restart Keno, and \ntry again", "Try Again!", "Cancel", "");
 			}
 		} else {//error conditions are good. 
