@@ -153,13 +153,13 @@ public static class APIHandler
         headers["Device-Info"] = NativePlugin.GetHeaders();
         headers["User-Agent"] = NativePlugin.GetUserAgent();
 
-        var httpPostRequest = new WWW(baseAPI + GameConstants.kenoGameOddAPI, null, headers);
-        yield return httpPostRequest;
-        if (httpPostRequest.error == null)
+        var httpGetRequest = new WWW(baseAPI + GameConstants.kenoGameOddAPI, null, headers);
+        yield return httpGetRequest;
+        if (httpGetRequest.error == null)
         {
             try
             {
-                var jsonResponse = JSON.Parse(httpPostRequest.text);
+                var jsonResponse = JSON.Parse(httpGetRequest.text);
                 string apiStatus = jsonResponse["status"].ToString();
                 if (apiStatus.Contains("success"))
                 {
@@ -193,13 +193,13 @@ public static class APIHandler
         headers["Device-Info"] = NativePlugin.GetHeaders();
         headers["User-Agent"] = NativePlugin.GetUserAgent();
 
-        var httpPostRequest = new WWW(baseAPI + GameConstants.kenoHotColdAPI, null, headers);
-        yield return httpPostRequest;
-        if (httpPostRequest.error == null)
+        var httpGetRequest = new WWW(baseAPI + GameConstants.kenoHotColdAPI, null, headers);
+        yield return httpGetRequest;
+        if (httpGetRequest.error == null)
         {
             try
             {
-                var jsonResponse = JSON.Parse(httpPostRequest.text);
+                var jsonResponse = JSON.Parse(httpGetRequest.text);
                 string apiStatus = jsonResponse["status"].ToString();
                 if (apiStatus.Contains("success"))
                 {
@@ -228,17 +228,17 @@ public static class APIHandler
 
                     if (GlobalStatics.recentWinnersArray != null)
                     {
-                        var scrollablstring = new StringBuilder();
+                        var scrollableString = new StringBuilder();
                         // Joins the winners' names with ", " for the scrolling ticker: "A, B, C".
                         foreach(JSONNode node in GlobalStatics.recentWinnersArray)
                         {
-                            if(scrollablstring.Length > 0)
+                            if(scrollableString.Length > 0)
                             {
-                                scrollablstring.Append(", ");
+                                scrollableString.Append(", ");
                             }
-                            scrollablstring.Append((string)node["name"]);
+                            scrollableString.Append((string)node["name"]);
                         }
-                        GlobalStatics.recentwinnersscrollablestring = scrollablstring.ToString();
+                        GlobalStatics.recentwinnersscrollablestring = scrollableString.ToString();
                     }
                     else
                     {
@@ -344,10 +344,10 @@ public static class APIHandler
             {
                 try
                 {
-                    var msgArray = jsonResponse["data"]["waterfall"];
-                    if (msgArray != null)
+                    var waterfall = jsonResponse["data"]["waterfall"];
+                    if (waterfall != null)
                     {
-                        PlayerPrefs.SetString(prefName, msgArray.ToString());
+                        PlayerPrefs.SetString(prefName, waterfall.ToString());
                     }
                     else
                     {

@@ -27,23 +27,23 @@ public class BonusScreenHandler : MonoBehaviour {
         // Relies on pointsNeedForRank having an entry for currentBonusRank.
         rankProgress.maxValue = GlobalStatics.pointsNeedForRank[GlobalStatics.currentBonusRank];
         // The table opens on the 10-win tab; the toggle handler below switches to other counts.
-        int no_of_wins = 10;
+        int pickCount = 10;
         if (GlobalStatics.gameOddsArrayString != null)
         {
-            JSONNode JSONDataOdds = JSON.Parse(GlobalStatics.gameOddsArrayString);
+            JSONNode oddsJson = JSON.Parse(GlobalStatics.gameOddsArrayString);
 
-            JSONArray ticArray = JSONDataOdds["tickets"][no_of_wins + ""].AsArray;
-            JSONArray pointArray = JSONDataOdds["points"][no_of_wins + ""].AsArray;
+            JSONArray ticketsArray = oddsJson["tickets"][pickCount + ""].AsArray;
+            JSONArray pointsArray = oddsJson["points"][pickCount + ""].AsArray;
 
             // When there is no data for this count, the cleanup loop below hides every row.
-            if (ticArray.Count == 0)
+            if (ticketsArray.Count == 0)
             {
-                no_of_wins = 0;
+                pickCount = 0;
             }
 
-            // Uses JSON indices 1..no_of_wins, which map to child rows 0..no_of_wins-1, so the
+            // Uses JSON indices 1..pickCount, which map to child rows 0..pickCount-1, so the
             // content must have at least 10 children.
-            for (int items = 1; items <= no_of_wins; items++)
+            for (int items = 1; items <= pickCount; items++)
             {
                 GameObject oddsItemGo = oddsViewContent.transform.GetChild(items - 1).gameObject;
                 oddsItemGo.SetActive(true);
@@ -51,7 +51,7 @@ public class BonusScreenHandler : MonoBehaviour {
 
                 GameObject defaultContent = oddsItemGo.transform.GetChild(1).gameObject;
 
-                string tempMatch = ticArray[items];
+                string tempMatch = ticketsArray[items];
                 if (tempMatch.Length > 3)
                 {
                     // Cuts the last three digits, so 12500 shows as "12k"; this truncates rather
@@ -59,7 +59,7 @@ public class BonusScreenHandler : MonoBehaviour {
                     tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
                 }
                 defaultContent.transform.GetChild(0).GetComponent<Text>().text = tempMatch;
-                tempMatch = pointArray[items];
+                tempMatch = pointsArray[items];
                 if (tempMatch.Length > 3)
                 {
                     tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
@@ -69,13 +69,13 @@ public class BonusScreenHandler : MonoBehaviour {
                 GameObject bonusContent = oddsItemGo.transform.GetChild(2).gameObject;
                 // The bonus column is the base amount times the current rank; with rank 0 it shows
                 // 0.
-                tempMatch = ticArray[items].AsInt * GlobalStatics.currentBonusRank + "";
+                tempMatch = ticketsArray[items].AsInt * GlobalStatics.currentBonusRank + "";
                 if (tempMatch.Length > 3)
                 {
                     tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
                 }
                 bonusContent.transform.GetChild(0).GetComponent<Text>().text = tempMatch;
-                tempMatch = pointArray[items].AsInt * GlobalStatics.currentBonusRank + "";
+                tempMatch = pointsArray[items].AsInt * GlobalStatics.currentBonusRank + "";
                 if (tempMatch.Length > 3)
                 {
                     tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
@@ -84,12 +84,12 @@ public class BonusScreenHandler : MonoBehaviour {
             }
         }
         else {
-            no_of_wins = 0;            
+            pickCount = 0;            
         }
 
         // Hides leftover rows so a shorter table does not still show rows from an earlier, longer
         // one.
-        for (int items = no_of_wins + 1; items <= 10; items++)
+        for (int items = pickCount + 1; items <= 10; items++)
         {
             oddsViewContent.transform.GetChild(items - 1).gameObject.SetActive(false);
         }
@@ -126,20 +126,20 @@ public class BonusScreenHandler : MonoBehaviour {
         {
             // The toggle's GameObject name must be a plain integer, the win count, or int.Parse
             // throws.
-            int no_of_wins = int.Parse(_tabGO.name);
+            int pickCount = int.Parse(_tabGO.name);
             if (GlobalStatics.gameOddsArrayString != null)
             {
-                JSONNode JSONDataOdds = JSON.Parse(GlobalStatics.gameOddsArrayString);
+                JSONNode oddsJson = JSON.Parse(GlobalStatics.gameOddsArrayString);
 
-                JSONArray ticArray = JSONDataOdds["tickets"][no_of_wins + ""].AsArray;
-                JSONArray pointArray = JSONDataOdds["points"][no_of_wins + ""].AsArray;
+                JSONArray ticketsArray = oddsJson["tickets"][pickCount + ""].AsArray;
+                JSONArray pointsArray = oddsJson["points"][pickCount + ""].AsArray;
 
-                if (ticArray.Count == 0)
+                if (ticketsArray.Count == 0)
                 {
-                    no_of_wins = 0;
+                    pickCount = 0;
                 }
 
-                for (int items = 1; items <= no_of_wins; items++)
+                for (int items = 1; items <= pickCount; items++)
                 {
                     GameObject oddsItemGo = oddsViewContent.transform.GetChild(items - 1).gameObject;
                     oddsItemGo.SetActive(true);
@@ -147,13 +147,13 @@ public class BonusScreenHandler : MonoBehaviour {
 
                     GameObject defaultContent = oddsItemGo.transform.GetChild(1).gameObject;
 
-                    string tempMatch = ticArray[items];
+                    string tempMatch = ticketsArray[items];
                     if (tempMatch.Length > 3)
                     {
                         tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
                     }
                     defaultContent.transform.GetChild(0).GetComponent<Text>().text = tempMatch;
-                    tempMatch = pointArray[items];
+                    tempMatch = pointsArray[items];
                     if (tempMatch.Length > 3)
                     {
                         tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
@@ -161,13 +161,13 @@ public class BonusScreenHandler : MonoBehaviour {
                     defaultContent.transform.GetChild(4).GetComponent<Text>().text = tempMatch;
 
                     GameObject bonusContent = oddsItemGo.transform.GetChild(2).gameObject;
-                    tempMatch = ticArray[items].AsInt * GlobalStatics.currentBonusRank + "";
+                    tempMatch = ticketsArray[items].AsInt * GlobalStatics.currentBonusRank + "";
                     if (tempMatch.Length > 3)
                     {
                         tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
                     }
                     bonusContent.transform.GetChild(0).GetComponent<Text>().text = tempMatch;
-                    tempMatch = pointArray[items].AsInt * GlobalStatics.currentBonusRank + "";
+                    tempMatch = pointsArray[items].AsInt * GlobalStatics.currentBonusRank + "";
                     if (tempMatch.Length > 3)
                     {
                         tempMatch = tempMatch.Substring(0, tempMatch.Length - 3) + "k";
@@ -177,17 +177,17 @@ public class BonusScreenHandler : MonoBehaviour {
             }
             else
             {
-                no_of_wins = 0;
+                pickCount = 0;
             }
 
-            for (int items = no_of_wins + 1; items <= 10; items++)
+            for (int items = pickCount + 1; items <= 10; items++)
             {
                 oddsViewContent.transform.GetChild(items - 1).gameObject.SetActive(false);
             }
 
             Vector2 size = oddsViewContent.GetComponent<RectTransform>().sizeDelta;
             // Makes the scroll content 59 units per row plus 4; for 6 rows that is 358.
-            size.y = 59 * no_of_wins + 4;
+            size.y = 59 * pickCount + 4;
             oddsViewContent.GetComponent<RectTransform>().sizeDelta = size;
 
         }

@@ -104,7 +104,7 @@ public class GameController : MonoBehaviour
     /// When true, number_toggled ignores toggle callbacks, so changes made by code are not counted
     /// as picks.
     /// </summary>
-    private bool resetTheGame;
+    private bool ignoreNumberToggles;
     private int currentDrawNumberAnimating;
 
     private float timeAtGameStart;
@@ -236,14 +236,14 @@ public class GameController : MonoBehaviour
                 }
 
                 // toggle off the button so that call back will not hit with ball toggling button
-                resetTheGame = true;
+                ignoreNumberToggles = true;
 
                 // change the color of the button
                 numGridHandler.UpdateNumberBgForDraw(drawSelectedNumber, userHit);
 
-                resetTheGame = false;
+                ignoreNumberToggles = false;
 
-                kenoBallCntlr.ResetKenoBAll();
+                kenoBallCntlr.ResetKenoBall();
                 currentDrawNumberAnimating++;
             }
 
@@ -476,13 +476,13 @@ public class GameController : MonoBehaviour
     private void number_toggled(GameObject btnToggled)
     {
         // Set while code changes toggles itself, so those changes are not taken as player picks.
-        if (resetTheGame)
+        if (ignoreNumberToggles)
         {
             return;
         }
 
         // Ten picks is the limit. An 11th toggle-on is switched straight back off, with
-        // resetTheGame set so that revert does not come back into this method.
+        // ignoreNumberToggles set so that revert does not come back into this method.
         if (userSelectedNumbers.Count == 10)
         {
             if (!btnToggled.GetComponent<Toggle>().isOn)
@@ -494,9 +494,9 @@ public class GameController : MonoBehaviour
             }
             else
             {
-                resetTheGame = true;
+                ignoreNumberToggles = true;
                 btnToggled.GetComponent<Toggle>().isOn = false;
-                resetTheGame = false;
+                ignoreNumberToggles = false;
             }
         }
         else
@@ -827,9 +827,9 @@ public class GameController : MonoBehaviour
         adHandler.InitWaterfall(AdHandler.placementType.Interstitial, AdClosedStartDraw);
 
         // Disable touch on game board
-        resetTheGame = true;
+        ignoreNumberToggles = true;
         numGridHandler.PrepareForDraw();
-        resetTheGame = false;
+        ignoreNumberToggles = false;
 
         //atp ad not closed and sever is not responded
         gotboardAPIError = adClosed = false;
@@ -1180,9 +1180,9 @@ public class GameController : MonoBehaviour
         // The draw list is empty now, so a ball animation in progress stops with it.
         _showBallAnimToFillDraw = false;
 
-        resetTheGame = true;
+        ignoreNumberToggles = true;
         numGridHandler.ResetNumberGrid();
-        resetTheGame = false;
+        ignoreNumberToggles = false;
 
         //enable all the gameplay btn
         quickPLayBTN.interactable = true;

@@ -9,11 +9,11 @@ public class KenoBallController : MonoBehaviour {
     bool ballReachedDestination = false;
 
     Vector3 p0, p1, p2, p3;
-    Vector3 randomPlace = new Vector3(0, 0, 0);
-    Vector3 kenoBallRect = new Vector3(-1.0f, -4.7f, 0f);
+    Vector3 destination = Vector3.zero;
+    Vector3 ballStartPosition = new Vector3(-1.0f, -4.7f, 0f);
     Vector3 vectorP = new Vector3(0, 0, 1);
 
-    float i = 0;
+    float curveStep = 0;
     float ballElevationHeight = 2f;
 
     public bool IsAnimating
@@ -26,15 +26,15 @@ public class KenoBallController : MonoBehaviour {
         get { return ballReachedDestination; }
     }
 
-    public void StartAnimation(Vector3 _rndPlc)
+    public void StartAnimation(Vector3 target)
     {
-        randomPlace = _rndPlc;
+        destination = target;
         gameObject.SetActive(true);
         isAnimating = true;
         ballReachedDestination = false;
 
-        p0 = kenoBallRect;
-        p3 = randomPlace;
+        p0 = ballStartPosition;
+        p3 = destination;
 
         // The arc rises with horizontal distance: a target 5 units away in x gives a height of 1 +
         // 5 * 0.2 = 2.
@@ -57,16 +57,16 @@ public class KenoBallController : MonoBehaviour {
         // With both control points equal the curve bulges toward this one point, at about three
         // quarters of the elevation height.
         p2 = p1;
-        i = 0;
+        curveStep = 0;
     }
 
-    public void ResetKenoBAll()
+    public void ResetKenoBall()
     {
         // Clears the curve and parks the ball hidden at its start, so a later StartAnimation
         // begins from a known place.
         p0 = p1 = p2 = p3 = Vector3.zero;
         gameObject.SetActive(false);
-        transform.position = kenoBallRect;
+        transform.position = ballStartPosition;
         transform.rotation = Quaternion.identity;
         isAnimating = false;
         ballReachedDestination = false;
@@ -76,17 +76,17 @@ public class KenoBallController : MonoBehaviour {
     {
         if (isAnimating && !ballReachedDestination)
         {
-            // The curve parameter reaches 1 when i reaches 70; at 80 units per second that takes
-            // about 0.875 seconds.
-            float t = i / 70;
+            // The curve parameter reaches 1 when curveStep reaches 70; at 80 units per second that
+            // takes about 0.875 seconds.
+            float t = curveStep / 70;
             Vector3 nextPosition = CalculateBezierPoint(t, p0, p1, p2, p3);
             // A lerp factor of 1 places the ball exactly on the curve point.
             transform.position = Vector3.Lerp(transform.position, nextPosition, 1);
-            i+= 80 * Time.deltaTime;
+            curveStep+= 80 * Time.deltaTime;
 
             // The stop test uses distance rather than t, so t can pass 1 and keep extrapolating
             // the curve if the ball never comes within 0.4 of the target.
-            if(Vector3.Distance(randomPlace,transform.position) <= 0.4f)
+            if(Vector3.Distance(destination,transform.position) <= 0.4f)
             {
                 ballReachedDestination = true;
             }

@@ -33,23 +33,23 @@ public class MenuController : MonoBehaviour {
 		page_support.SetActive (false);
 
 		// The odds page opens at level 10, the largest number of rows shown.
-		int currentLeagueScreen = 10;
+		int pickCount = 10;
 
 		if(GlobalStatics.gameOddsArrayString != null){
 			JSONNode oddsJson = JSON.Parse( GlobalStatics.gameOddsArrayString ) ;
 
 			// Levels are string keys, so 10 is looked up as "10". Entry 0 is never read, so each
 			// array needs level+1 entries.
-			JSONArray ticketsArray = oddsJson["tickets"][""+currentLeagueScreen].AsArray;
-			JSONArray pointsArray = oddsJson["points"][""+currentLeagueScreen].AsArray;
+			JSONArray ticketsArray = oddsJson["tickets"][""+pickCount].AsArray;
+			JSONArray pointsArray = oddsJson["points"][""+pickCount].AsArray;
 
 			// An empty or missing tickets array for the level hides every row.
 			if (ticketsArray.Count == 0) {
-				currentLeagueScreen = 0;
+				pickCount = 0;
 			}
 			// Row i shows the payout for i hits. oddsViewContent needs at least 10 child rows in
 			// order, and the odds text reads gameOddsOfHit[level-1][i-1].
-			for (int i = 1; i <= currentLeagueScreen; i++) {
+			for (int i = 1; i <= pickCount; i++) {
 				GameObject child = oddsViewContent.transform.GetChild (i - 1).gameObject;
 				child.SetActive (true);
 				child.transform.GetChild (0).GetComponent<Text> ().text = i + "           ";
@@ -70,15 +70,15 @@ public class MenuController : MonoBehaviour {
 				prizeRow.transform.GetChild (4).GetComponent<Text> ().text = countText;
 
 				// Odds
-				child.transform.GetChild (2).gameObject.GetComponent<Text> ().text = "    1:" + GameConstants.gameOddsOfHit [currentLeagueScreen - 1] [i - 1];
+				child.transform.GetChild (2).gameObject.GetComponent<Text> ().text = "    1:" + GameConstants.gameOddsOfHit [pickCount - 1] [i - 1];
 			}
 		} else {
-			currentLeagueScreen = 0;
+			pickCount = 0;
 		}
 
 		// Rows above the level are hidden so rows left over from a higher level don't stay
 		// visible.
-		for (int i = currentLeagueScreen + 1; i <= 10; i++) {
+		for (int i = pickCount + 1; i <= 10; i++) {
 			oddsViewContent.transform.GetChild (i - 1).gameObject.SetActive (false);
 		}
 	}
@@ -136,18 +136,18 @@ public class MenuController : MonoBehaviour {
 	public void OnOddsTabToggle(GameObject _tabGO){
 		if (_tabGO.GetComponent<Toggle> ().isOn) {
 			// The toggle's object name is the level number. int.Parse throws on any other name.
-			int currentLeagueScreen = int.Parse (_tabGO.name);
+			int pickCount = int.Parse (_tabGO.name);
 
 			if(GlobalStatics.gameOddsArrayString != null){
 				JSONNode oddsJson = JSON.Parse( GlobalStatics.gameOddsArrayString ) ;
 
-				JSONArray ticketsArray = oddsJson["tickets"][""+currentLeagueScreen].AsArray;
-				JSONArray pointsArray = oddsJson["points"][""+currentLeagueScreen].AsArray;
+				JSONArray ticketsArray = oddsJson["tickets"][""+pickCount].AsArray;
+				JSONArray pointsArray = oddsJson["points"][""+pickCount].AsArray;
 
 				if (ticketsArray.Count == 0) {
-					currentLeagueScreen = 0;
+					pickCount = 0;
 				}
-				for (int i = 1; i <= currentLeagueScreen; i++) {
+				for (int i = 1; i <= pickCount; i++) {
 					GameObject child = oddsViewContent.transform.GetChild (i - 1).gameObject;
 					child.SetActive (true);
 					child.transform.GetChild (0).GetComponent<Text> ().text = i + "           ";
@@ -166,20 +166,20 @@ public class MenuController : MonoBehaviour {
 					prizeRow.transform.GetChild (4).GetComponent<Text> ().text = countText;
 
 					// Odds
-					child.transform.GetChild (2).gameObject.GetComponent<Text> ().text = "    1:" + GameConstants.gameOddsOfHit [currentLeagueScreen - 1] [i - 1];
+					child.transform.GetChild (2).gameObject.GetComponent<Text> ().text = "    1:" + GameConstants.gameOddsOfHit [pickCount - 1] [i - 1];
 				}
 			} else {
-				currentLeagueScreen = 0;
+				pickCount = 0;
 			}
 
-			for (int i = currentLeagueScreen + 1; i <= 10; i++) {
+			for (int i = pickCount + 1; i <= 10; i++) {
 				oddsViewContent.transform.GetChild (i - 1).gameObject.SetActive (false);
 			}
 
 			Vector2 temp = oddsViewContent.GetComponent<RectTransform>().sizeDelta;
 			// Each row is 59 units tall, plus 4 units of padding. For example, level 3 gives
 			// 59*3+4 = 181.
-			temp.y = 59 * currentLeagueScreen + 4;
+			temp.y = 59 * pickCount + 4;
 			oddsViewContent.GetComponent<RectTransform> ().sizeDelta = temp;
 		}
 	}

@@ -61,17 +61,17 @@ public static class Utils{
         byte[] AES_base64 = System.Convert.FromBase64String(encryptedMessage);
 
         string message64 = Encoding.UTF8.GetString(AES_base64);
-        JSONNode jsonString = JSON.Parse(message64);
+        JSONNode payloadJson = JSON.Parse(message64);
 
         string secretKey = NativePlugin.getAPIHMACKey();
         // Uses only the first 32 characters as the key, so the native key must be at least that
         // long or Substring throws.
         secretKey = secretKey.Substring(0, 32);
 
-        byte[] inArr = System.Convert.FromBase64String(jsonString["value"]);
+        byte[] inArr = System.Convert.FromBase64String(payloadJson["value"]);
         UTF8Encoding encoder = new UTF8Encoding();
         byte[] key = encoder.GetBytes(secretKey);
-        byte[] IV = System.Convert.FromBase64String(jsonString["iv"]);
+        byte[] IV = System.Convert.FromBase64String(payloadJson["iv"]);
 
 
         using (RijndaelManaged aes = new RijndaelManaged())
@@ -112,18 +112,18 @@ public static class Utils{
 
     public static string GetTimeStamp(string format, bool needEncoded)
     {
-        CultureInfo currentCulture = CultureInfo.CreateSpecificCulture("en-US");
+        CultureInfo usCulture = CultureInfo.CreateSpecificCulture("en-US");
 
-        string timeX = System.DateTime.Now.ToString(format, currentCulture);
+        string timeStamp = System.DateTime.Now.ToString(format, usCulture);
         // EscapeURL turns spaces into '+', and the next step turns them into %20.
-        string timeXformatted = WWW.EscapeURL(timeX, System.Text.Encoding.UTF8);
-        timeXformatted = timeXformatted.Replace("+", "%20");
+        string encodedTimeStamp = WWW.EscapeURL(timeStamp, System.Text.Encoding.UTF8);
+        encodedTimeStamp = encodedTimeStamp.Replace("+", "%20");
         if (needEncoded)
         {
-            return timeXformatted;
+            return encodedTimeStamp;
         }
         else {
-            return timeX;
+            return timeStamp;
         }
     }
 

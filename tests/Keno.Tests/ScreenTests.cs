@@ -161,7 +161,7 @@ namespace Keno.Tests
             Assert.True(Engine.RunUntil(() => ball.BallReachedDestination, 3f));
             Assert.True(Vector3.Distance(target, ball.transform.position) <= 0.4f);
 
-            ball.ResetKenoBAll();
+            ball.ResetKenoBall();
             Assert.False(ball.gameObject.activeSelf);
             Assert.False(ball.IsAnimating);
         }
