@@ -178,7 +178,9 @@ namespace KenoServer
             int wager = int.Parse((string)board["wager"]);
             if (picks.Count < 1 || picks.Count > 10 || picks.Distinct().Count() != picks.Count || picks.Any(n => n < 1 || n > 80))
                 return Error("bad board");
-            if (wager < 1 || wager > player.Tickets) return Error("wager not within the balance");
+            if (wager < 1 || wager > player.Tickets && wager > player.Points) return Error("wager not within the balance");
+            // The board names no currency: tickets stake it when they cover it, else points.
+            if (wager <= player.Tickets) player.Tickets -= wager; else player.Points -= wager;
 
             var pool = Enumerable.Range(1, 80).ToList();
             var drawn = new int[20];
@@ -191,7 +193,7 @@ namespace KenoServer
             var matched = picks.Where(drawn.Contains).ToList();
             int ticketsWon = (int)odds["tickets"][picks.Count.ToString()][matched.Count] * wager;
             int pointsWon = (int)odds["points"][picks.Count.ToString()][matched.Count] * wager;
-            player.Tickets += ticketsWon - wager;
+            player.Tickets += ticketsWon;
             player.Points += pointsWon;
             pastDraws.Add(drawn);
             if (ticketsWon > 0 || pointsWon > 0) winners.Add((player.Email.Split('@')[0], ticketsWon, pointsWon));

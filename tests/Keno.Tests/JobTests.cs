@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using com.renvirex.zenvoto.aphone;
 using Facebook.Unity;
+using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -130,6 +131,13 @@ namespace Keno.Tests
             Do("Main Camera StartOverlayClick StartOverlay");
             Assert.False(Shown("RefillMenu"));
             Assert.False(Shown("StartOverlay"));
+            // With no tickets the server stakes the round from points.
+            Do("toggle NumberGrid/7");
+            Do("toggle NumberGrid/21");
+            PlayRound();
+            var drawn = Enumerable.Range(1, 20).Select(i => int.Parse(Text("DrawNumbers/Ball" + i + "/Number")));
+            int pointsWon = JSON.Parse(OddsJson)["points"]["2"][new[] { 7, 21 }.Count(drawn.Contains)].AsInt * 10;
+            Assert.Equal(50 - 10 + pointsWon, ServerBalance().points);
 
             Do("toggle CurrencyToggle");
             Assert.True(Shown("CurrencySelector"));
