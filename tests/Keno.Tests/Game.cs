@@ -143,6 +143,10 @@ namespace Keno.Tests
         public static IEnumerable<GameObject> PickedNumbers() =>
             Find("NumberGrid").transform.Cast<Transform>().Where(t => t.GetComponent<Toggle>().isOn).Select(t => t.gameObject);
 
+        /// <summary>The 20 numbers the result screen shows as drawn.</summary>
+        public static List<int> DrawnNumbers() =>
+            Enumerable.Range(1, 20).Select(i => int.Parse(Text("DrawNumbers/Ball" + i + "/Number"))).ToList();
+
         public static string Do(string command) => Host.Execute(command);
         public static GameObject Find(string path) => Host.Find(path);
         public static string Text(string path) => Find(path)?.GetComponent<Text>()?.text;

@@ -135,8 +135,7 @@ namespace Keno.Tests
             Do("toggle NumberGrid/7");
             Do("toggle NumberGrid/21");
             PlayRound();
-            var drawn = Enumerable.Range(1, 20).Select(i => int.Parse(Text("DrawNumbers/Ball" + i + "/Number")));
-            int pointsWon = JSON.Parse(OddsJson)["points"]["2"][new[] { 7, 21 }.Count(drawn.Contains)].AsInt * 10;
+            int pointsWon = JSON.Parse(OddsJson)["points"]["2"][new[] { 7, 21 }.Count(DrawnNumbers().Contains)].AsInt * 10;
             Assert.Equal(50 - 10 + pointsWon, ServerBalance().points);
 
             Do("toggle CurrencyToggle");

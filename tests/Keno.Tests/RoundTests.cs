@@ -68,7 +68,7 @@ namespace Keno.Tests
             Assert.Equal(server.tickets, GlobalStatics.userTickets);
             Assert.True(Engine.RunUntil(() => Shown("ResultScreen"), 60f));
 
-            var drawn = Enumerable.Range(1, 20).Select(i => int.Parse(Text("DrawNumbers/Ball" + i + "/Number"))).ToList();
+            var drawn = DrawnNumbers();
             Assert.Equal(20, drawn.Distinct().Count());
             var hits = new[] { 5, 17, 64 }.Where(drawn.Contains).ToList();
             foreach (var n in drawn)
